@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Media;
 using GameTraining360;
 using ParticleEffects;
@@ -847,7 +846,7 @@ namespace AngerManagementTemplate
         #endregion
         void DrawActualGame(GameTime gameTime)
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             DrawOilGame();
             DrawMovieInstances();
 
@@ -2070,7 +2069,7 @@ namespace AngerManagementTemplate
 
         void DrawIntro()
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(IntroScreen, Vector2.Zero, Color.White);
             DrawRigExplosion();
             if (EverythingLoaded && introCount == -2)
