@@ -327,7 +327,9 @@ namespace AngerManagementTemplate
 
             // With Xbox set, the cursor always follows the left stick, and the M money key is
             // disabled.
+#if XBOX
             Xbox = true;
+#endif
 
             #endregion
 
