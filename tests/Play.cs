@@ -80,7 +80,7 @@ namespace AngerManagementTemplate.Tests
         /// <summary>Holds a key (an X keysym such as Return or x) down for a few updates.</summary>
         public static IEnumerable Key(string key)
         {
-            return KeyHeld(key, 3);
+            return KeyHeld(key, 10);
         }
 
         /// <summary>Holds a key down for the given number of updates.</summary>
@@ -99,17 +99,20 @@ namespace AngerManagementTemplate.Tests
             yield return 3;
         }
 
-        /// <summary>Moves the pointer to a point of the window, as a real mouse moves.</summary>
+        /// <summary>
+        /// Moves the pointer to a point of the window. An absolute move warps the pointer, which
+        /// SDL's global mouse state does not see; a relative move is a mouse's own motion.
+        /// </summary>
         public static IEnumerable Point(int x, int y)
         {
             Xdo("mousemove 0 0 mousemove_relative -- " + x + " " + y);
-            yield return 3;
+            yield return 10;
         }
 
         public static IEnumerable Click()
         {
             Xdo("mousedown 1");
-            yield return 3;
+            yield return 10;
             Xdo("mouseup 1");
             yield return 3;
         }

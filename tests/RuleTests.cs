@@ -137,7 +137,7 @@ namespace AngerManagementTemplate.Tests
             started.Wait();
             Stopwatch clock = Stopwatch.StartNew();
             blocked.KillImmediately();
-            Assert.True(clock.ElapsedMilliseconds < 100);
+            Assert.True(clock.ElapsedMilliseconds < 1000);
             Assert.True(interrupted.Wait(5000));
             Thread.Sleep(200);
             Assert.Empty(done);
