@@ -61,39 +61,33 @@ namespace AngerManagementTemplate.Tests
         }
 
         [Fact]
-        public void ParticleEmitterKeepsAHundredAndRespawnsOnlyWhileActive()
+        public void ParticleEmittersKeepAHundredAndRespawnOnlyWhileActive()
         {
             Texture2D image = null;
             GameTime start = At(0), late = At(1000);
-            ParticleEmitter emitter = new ParticleEmitter(Vector2.Zero);
+            ParticleEmitter smoke = new ParticleEmitter(Vector2.Zero);
+            CurrentParticleEmitter current = new CurrentParticleEmitter(Vector2.Zero);
             for (int i = 0; i < 150; i++)
-                emitter.AddParticle(new Vector2(i, 0), Vector2.Zero, ref image, ref start);
-            List<Particle> particles = Get<List<Particle>>(emitter, "particle");
-            Assert.Equal(100, particles.Count);
+            {
+                smoke.AddParticle(new Vector2(i, 0), Vector2.Zero, ref image, ref start);
+                current.AddParticle(new Vector2(i, 0), Vector2.Zero, ref image, ref start);
+            }
+            List<Particle> smokeParticles = Get<List<Particle>>(smoke, "particle");
+            List<CurrentParticle> currentParticles = Get<List<CurrentParticle>>(current, "particle");
+            Assert.Equal(100, smokeParticles.Count);
+            Assert.Equal(100, currentParticles.Count);
 
-            emitter.Update(null, ref late, Vector2.Zero);
-            Assert.All(particles, particle => Assert.False(particle.Active));
-            emitter.Active = true;
-            emitter.Update(null, ref late, Vector2.Zero);
-            Assert.All(particles, particle => Assert.True(particle.Active));
-        }
+            // Every particle has outlived its life by then.
+            smoke.Update(null, ref late, Vector2.Zero);
+            current.Update(null, ref late, Vector2.Zero);
+            Assert.DoesNotContain(smokeParticles, particle => particle.Active);
+            Assert.DoesNotContain(currentParticles, particle => particle.Active);
 
-        [Fact]
-        public void CurrentParticleEmitterKeepsAHundredAndRespawnsOnlyWhileActive()
-        {
-            Texture2D image = null;
-            GameTime start = At(0), late = At(1000);
-            CurrentParticleEmitter emitter = new CurrentParticleEmitter(Vector2.Zero);
-            for (int i = 0; i < 150; i++)
-                emitter.AddParticle(new Vector2(i, 0), Vector2.Zero, ref image, ref start);
-            List<CurrentParticle> particles = Get<List<CurrentParticle>>(emitter, "particle");
-            Assert.Equal(100, particles.Count);
-
-            emitter.Update(null, ref late, Vector2.Zero);
-            Assert.All(particles, particle => Assert.False(particle.Active));
-            emitter.Active = true;
-            emitter.Update(null, ref late, Vector2.Zero);
-            Assert.All(particles, particle => Assert.True(particle.Active));
+            smoke.Active = current.Active = true;
+            smoke.Update(null, ref late, Vector2.Zero);
+            current.Update(null, ref late, Vector2.Zero);
+            Assert.All(smokeParticles, particle => Assert.True(particle.Active));
+            Assert.All(currentParticles, particle => Assert.True(particle.Active));
         }
 
         [Fact]
