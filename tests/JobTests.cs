@@ -8,7 +8,7 @@ using static AngerManagementTemplate.Tests.Play;
 namespace AngerManagementTemplate.Tests
 {
     /// <summary>
-    /// One test a job of the game, each played from the start with the keyboard and the mouse.
+    /// One test a job of the game, each played from the start with the keyboard, the mouse and a game pad.
     /// </summary>
     public class JobTests
     {
@@ -143,6 +143,14 @@ namespace AngerManagementTemplate.Tests
                 yield return Point(900, 300);
                 yield return Key("b");
                 Assert.False(Get<bool>(game, "PlacingStructure"));
+
+                // A shoulder button cancels a placement that the pad's X began.
+                yield return Pad(PadButton.X);
+                Assert.True(Get<bool>(game, "PlacingStructure"));
+                yield return Pad(PadButton.LeftShoulder);
+                Assert.False(Get<bool>(game, "PlacingStructure"));
+                Assert.Equal(2, towers.Count);
+                Assert.Equal(299, Get<int>(game, "Money"));
             }
         }
 
@@ -262,6 +270,10 @@ namespace AngerManagementTemplate.Tests
                 yield return Key("Up");
                 yield return Key("Return");
                 Assert.True(Get<bool>(game, "ExitMode"));
+                // In trial mode the pad's X would open the marketplace, which asks for a sign-in.
+                yield return Pad(PadButton.X);
+                Assert.True(Get<bool>(game, "DisplaySignInNotification"));
+                Assert.True(Get<bool>(game, "ExitMode"));
                 yield return Key("b");
                 Assert.False(Get<bool>(game, "ExitMode"));
                 yield return Key("Return");
@@ -271,7 +283,26 @@ namespace AngerManagementTemplate.Tests
         }
 
         [Fact]
-        public void MoneyKeyAddsAThousand()
+        public void TellAFriendWithNobodySignedInShowsTheSignInNoticeForItsTicks()
+        {
+            Run(game => Script(game));
+
+            IEnumerable Script(Game1 game)
+            {
+                yield return Until(() => Get<bool>(game, "EverythingLoaded"));
+                yield return Pad(PadButton.Start);
+                yield return Until(() => Get<object>(game, "CurrentGameState").ToString() == "Game" && Get<bool>(game, "Paused"));
+                yield return Pad(PadButton.Y);
+                Assert.True(Get<bool>(game, "DisplaySignInNotification"));
+                int ticks = 0;
+                yield return Until(() => ++ticks > 0 && !Get<bool>(game, "DisplaySignInNotification"));
+                Assert.InRange(ticks, 100, 120);
+                Assert.Equal(120, Get<int>(game, "signInCount"));
+            }
+        }
+
+        [Fact]
+        public void MoneyKeyAddsAThousandAndThePadCombinationGivesAMillion()
         {
             Run(game => Script(game));
 
@@ -281,6 +312,10 @@ namespace AngerManagementTemplate.Tests
                 yield return NewGame(game);
                 yield return Key("m");
                 Assert.Equal(2000, Get<int>(game, "Money"));
+                yield return Pad(PadButton.LeftTrigger, PadButton.RightTrigger, PadButton.LeftStick);
+                Assert.Equal(2000, Get<int>(game, "Money"));
+                yield return Pad(PadButton.LeftTrigger, PadButton.RightTrigger, PadButton.LeftStick, PadButton.RightStick);
+                Assert.Equal(1000000, Get<int>(game, "Money"));
             }
         }
     }

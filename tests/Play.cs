@@ -4,8 +4,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using AngerManagementTemplate;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 // Every game test opens the one window under Xvfb: they run one after another.
@@ -117,6 +119,54 @@ namespace AngerManagementTemplate.Tests
             yield return 3;
         }
 
+        /// <summary>
+        /// Holds buttons (or the triggers) of a virtual game controller down for a few updates. SDL
+        /// attaches it inside the game's process the first time, and MonoGame reads it as the first pad.
+        /// </summary>
+        public static IEnumerable Pad(params PadButton[] buttons)
+        {
+            if (VirtualPad == IntPtr.Zero)
+            {
+                VirtualPad = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
+                yield return Until(() => GamePad.GetState(PlayerIndex.One).IsConnected);
+            }
+            try
+            {
+                foreach (PadButton button in buttons)
+                    Press(button, true);
+                yield return 10;
+            }
+            finally
+            {
+                foreach (PadButton button in buttons)
+                    Press(button, false);
+            }
+            yield return 3;
+        }
+
+        static void Press(PadButton button, bool down)
+        {
+            // The triggers are SDL's axes 4 and 5, which rest at their lowest value.
+            if (button >= PadButton.LeftTrigger)
+                SDL_JoystickSetVirtualAxis(VirtualPad, button - PadButton.LeftTrigger + 4, down ? short.MaxValue : short.MinValue);
+            else
+                SDL_JoystickSetVirtualButton(VirtualPad, (int)button, (byte)(down ? 1 : 0));
+        }
+
+        static IntPtr VirtualPad;
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern IntPtr SDL_JoystickOpen(int deviceIndex);
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+
         /// <summary>From the start: waits for the loader, presses Enter and plays through the intro.</summary>
         public static IEnumerable ToPauseMenu(Game1 game)
         {
@@ -170,4 +220,7 @@ namespace AngerManagementTemplate.Tests
             }
         }
     }
+
+    /// <summary>SDL's game controller buttons in its own order, then the two triggers.</summary>
+    enum PadButton { A, B, X, Y, Back, Guide, Start, LeftStick, RightStick, LeftShoulder, RightShoulder, DPadUp, DPadDown, LeftTrigger, RightTrigger }
 }
