@@ -289,13 +289,11 @@ namespace AngerManagementTemplate.Tests
 
             IEnumerable Script(Game1 game)
             {
-                yield return Until(() => Get<bool>(game, "EverythingLoaded"));
-                yield return Pad(PadButton.Start);
-                yield return Until(() => Get<object>(game, "CurrentGameState").ToString() == "Game" && Get<bool>(game, "Paused"));
+                yield return ToPauseMenu(game, Pad(PadButton.Start));
                 yield return Pad(PadButton.Y);
                 Assert.True(Get<bool>(game, "DisplaySignInNotification"));
                 int ticks = 0;
-                yield return Until(() => ++ticks > 0 && !Get<bool>(game, "DisplaySignInNotification"));
+                yield return Until(() => { ticks++; return !Get<bool>(game, "DisplaySignInNotification"); });
                 Assert.InRange(ticks, 100, 120);
                 Assert.Equal(120, Get<int>(game, "signInCount"));
             }

@@ -167,11 +167,11 @@ namespace AngerManagementTemplate.Tests
         [DllImport("libSDL2-2.0.so.0")]
         static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
 
-        /// <summary>From the start: waits for the loader, presses Enter and plays through the intro.</summary>
-        public static IEnumerable ToPauseMenu(Game1 game)
+        /// <summary>From the start: waits for the loader, presses Enter (or the given press) and plays through the intro.</summary>
+        public static IEnumerable ToPauseMenu(Game1 game, IEnumerable start = null)
         {
             yield return Until(() => Get<bool>(game, "EverythingLoaded"));
-            yield return Key("Return");
+            yield return start ?? Key("Return");
             yield return Until(() => Get<object>(game, "CurrentGameState").ToString() == "Game" && Get<bool>(game, "Paused"));
         }
 
