@@ -27,7 +27,11 @@ namespace AngerManagementTemplate.Tests
                 yield return Until(() => Get<bool>(game, "EverythingLoaded"));
                 Assert.Equal("Intro", Get<object>(game, "CurrentGameState").ToString());
                 yield return Key("Return");
-                Assert.True(Get<int>(game, "introCount") > 0);
+                int count = Get<int>(game, "introCount");
+                Assert.True(count > 0);
+                // Start held on the pad while the countdown runs does not restart it.
+                yield return Pad(PadButton.Start);
+                Assert.True(Get<int>(game, "introCount") < count);
                 yield return Until(() => Get<bool>(game, "explosionStarted"));
                 yield return Until(() => Get<object>(game, "CurrentGameState").ToString() == "Game");
                 Assert.True(Get<GameTraining360.MovieInstance>(game, "IntroMovieInstance").currentFrameCount > 80);

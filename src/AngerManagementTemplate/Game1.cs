@@ -2032,8 +2032,8 @@ namespace AngerManagementTemplate
 
             if (!explosionStarted)
             {
-                // Start is ignored until background loading has finished.
-                if (EverythingLoaded)
+                // Start is ignored until background loading has finished, and taken only once.
+                if (EverythingLoaded && introCount == -2)
                 {
                     if (CheckInput(Keys.Enter))
                     {
