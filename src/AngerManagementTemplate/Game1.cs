@@ -1778,7 +1778,7 @@ namespace AngerManagementTemplate
                 if (Towers[TowerSelectedIndex].UpgradeLevel < 4)
                 {
                     spriteBatch.DrawString(GameFont, "    $" + Towers[TowerSelectedIndex].UpgradeCost.ToString(), UpgradeMenuOffset + new Vector2(15, -2), TextColor, 0f, Vector2.Zero, 1.5f, SpriteEffects.None, 0f);
-                    spriteBatch.DrawString(GameFont, "    $" + (.75f * Towers[TowerSelectedIndex].UpgradeCost).ToString() + " SELL", UpgradeMenuOffset + new Vector2(12, 183), new Color(Color.Red, UpgradeMenuAlpha), 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+                    spriteBatch.DrawString(GameFont, "    $" + (Towers[TowerSelectedIndex].Cost / 2).ToString() + " SELL", UpgradeMenuOffset + new Vector2(12, 183), new Color(Color.Red, UpgradeMenuAlpha), 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
                     i = 0;
                     spriteBatch.DrawString(GameFont, "Lv:" + (Towers[TowerSelectedIndex].UpgradeLevel + 1).ToString() + "  UPGRADE", UpgradeNextStartPos + UpgradeTextOffset * i, TextColor, 0f, Vector2.Zero, BuyScale, SpriteEffects.None, 0f);
                     i++;
