@@ -1226,6 +1226,7 @@ namespace AngerManagementTemplate
                             {
                                 Paused = true;
                                 currentPauseState = PauseState.Lose;
+                                GamePad.SetVibration(firstPlayerIndex, 0f, 0f);
                             }
                         }
 
