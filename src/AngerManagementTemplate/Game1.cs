@@ -1206,6 +1206,7 @@ namespace AngerManagementTemplate
                     Money += OilBlobs[i].Cost;
                     UpdateCostColors();
                     OilBlobs.RemoveAt(i);
+                    RemoveMissileTarget(i--);
                 }
                 else
                 {
@@ -1231,7 +1232,27 @@ namespace AngerManagementTemplate
                         }
 
                         OilBlobs.RemoveAt(i);
+                        RemoveMissileTarget(i--);
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps the missiles' blob indexes in step with a removed blob: a missile that followed
+        /// it loses its target, and those that followed later blobs move down one.
+        /// </summary>
+        void RemoveMissileTarget(int RemovedIndex)
+        {
+            for (int i = 0; i < Missiles.Count; i++)
+            {
+                if (Missiles[i].EnemyIndex == RemovedIndex)
+                {
+                    Missiles[i].EnemyIndex = int.MaxValue;
+                }
+                else if (Missiles[i].EnemyIndex > RemovedIndex)
+                {
+                    Missiles[i].EnemyIndex--;
                 }
             }
         }
@@ -1603,8 +1624,8 @@ namespace AngerManagementTemplate
                     MissileSmokeEmitter.AddParticle(Missiles[i].Position, Vector2.Zero, ref MissileSmokeParticle, ref gameTime);
                 }
 
-                // Missiles follow a blob by list index. The range check keeps a missile from
-                // reading past the end after blobs have been removed.
+                // Missiles follow a blob by list index, kept in step by RemoveMissileTarget. A
+                // missile whose blob is gone fails the range check and is dropped.
                 if (Missiles[i].EnemyIndex < OilBlobs.Count && OilBlobs[Missiles[i].EnemyIndex] != null)
                 {
                     // The missile re-aims straight at its target on every tick, with no turn
