@@ -30,7 +30,7 @@ namespace AngerManagementTemplate
         SoundEffect LaserFireSound;
         SoundEffect MissileFireSound;
         SoundEffect DoorCloseSound;
-        SoundEffect DOorOpenSound;
+        SoundEffect DoorOpenSound;
 
         Texture2D BulletExplosion;
         ParticleEmitter MissileSmokeEmitter;
@@ -133,7 +133,7 @@ namespace AngerManagementTemplate
         SoundEffect OO;
         Texture2D IntroScreen;
         Texture2D PressStart;
-        Texture2D OppsText;
+        Texture2D OopsText;
 
         Song MainTheme;
         Song Oceannoise;
@@ -216,7 +216,7 @@ namespace AngerManagementTemplate
         float GageRotation = 0f;
         Vector2 GagePosition = new Vector2(175, 500);
         Vector2 GageArrowOffset = new Vector2(150, 200);
-        byte GadgeAlpha = 0;
+        byte GageAlpha = 0;
 
         List<CannonShot> CannonShots = new List<CannonShot>();
         Vector2 CannonOrigin = new Vector2(5, 5);
@@ -380,7 +380,7 @@ namespace AngerManagementTemplate
             LaserFireSound = Content.Load<SoundEffect>("Game/Sounds/Laser");
             MissileFireSound = Content.Load<SoundEffect>("Game/Sounds/Missile");
             DoorCloseSound = Content.Load<SoundEffect>("Game/Sounds/DoorClose");
-            DOorOpenSound = Content.Load<SoundEffect>("Game/Sounds/DoorOpen");
+            DoorOpenSound = Content.Load<SoundEffect>("Game/Sounds/DoorOpen");
         }
 
         /// <summary>
@@ -813,22 +813,22 @@ namespace AngerManagementTemplate
 
             for (int i = 0; i < PauseMenuOptions.Count; i++)
             {
-                Color CelectedColor;
+                Color SelectedColor;
                 float StringScale;
 
                 if (i == MainMenuSelectedIndex)
                 {
-                    CelectedColor = MainMenuSelectedColor;
+                    SelectedColor = MainMenuSelectedColor;
                     StringScale = 1.7f;
                 }
                 else
                 {
-                    CelectedColor = MainMenuColor;
+                    SelectedColor = MainMenuColor;
                     StringScale = 1.2f;
                 }
 
                 spriteBatch.DrawString(GameFont, PauseMenuOptions[i].Text, PauseMenuOptions[i].Position + Vector2.One, Color.Black, 0, Vector2.Zero, StringScale, SpriteEffects.None, 0f);
-                spriteBatch.DrawString(GameFont, PauseMenuOptions[i].Text, PauseMenuOptions[i].Position, CelectedColor, 0, Vector2.Zero, StringScale, SpriteEffects.None, 0f);
+                spriteBatch.DrawString(GameFont, PauseMenuOptions[i].Text, PauseMenuOptions[i].Position, SelectedColor, 0, Vector2.Zero, StringScale, SpriteEffects.None, 0f);
             }
 
             if (ExitMode)
@@ -1401,9 +1401,9 @@ namespace AngerManagementTemplate
             ClosedSoundPlayed = false;
             // The null check is needed because this can run before LoadSoundEffects has finished
             // on the loader thread.
-            if (DOorOpenSound != null)
+            if (DoorOpenSound != null)
             {
-                DOorOpenSound.Play(1, 0, 0);
+                DoorOpenSound.Play(1, 0, 0);
             }
         }
 
@@ -1443,9 +1443,9 @@ namespace AngerManagementTemplate
                 CurrentEmitter.Active = false;
                 // The alpha is a byte stepped by 5 from 0. It lands exactly on 255 after 51 steps,
                 // so it never wraps. The step has to stay a divisor of 255 for that to hold.
-                if (GadgeAlpha < 255)
+                if (GageAlpha < 255)
                 {
-                    GadgeAlpha += 5;
+                    GageAlpha += 5;
                 }
                 // At 0.005 rad per tick the needle sweeps π radians in about 628 ticks. After that
                 // sweep the doors reopen.
@@ -1459,11 +1459,11 @@ namespace AngerManagementTemplate
             {
                 GamePad.SetVibration(firstPlayerIndex, 0f, 0f);
                 CurrentEmitter.Active = true;
-                if (GadgeAlpha > 0)
+                if (GageAlpha > 0)
                 {
                     // Counting down by 5 from a multiple of 5 reaches exactly 0, so the byte does
                     // not underflow.
-                    GadgeAlpha -= 5;
+                    GageAlpha -= 5;
                 }
             }
         }
@@ -1475,8 +1475,8 @@ namespace AngerManagementTemplate
 
             if (DoorsClosed)
             {
-                spriteBatch.Draw(MeterTexture, GagePosition, new Color(Color.White, GadgeAlpha));
-                spriteBatch.Draw(MeterArrowTexture, GagePosition + GageArrowOffset + new Vector2(0, -30), null, new Color(Color.White, GadgeAlpha), GageRotation, GageArrowOffset, 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(MeterTexture, GagePosition, new Color(Color.White, GageAlpha));
+                spriteBatch.Draw(MeterArrowTexture, GagePosition + GageArrowOffset + new Vector2(0, -30), null, new Color(Color.White, GageAlpha), GageRotation, GageArrowOffset, 1f, SpriteEffects.None, 0f);
             }
         }
 
@@ -2351,7 +2351,7 @@ namespace AngerManagementTemplate
             RigParts.Add(new RigPart(Content.Load<Texture2D>("Rig/Rig12"), GetVelo(), GetRotation(), GetScaleSpeed()));
             RigParts.Add(new RigPart(Content.Load<Texture2D>("Rig/Rig13"), GetVelo(), GetRotation(), GetScaleSpeed()));
 
-            OppsText = Content.Load<Texture2D>("Rig/Oops");
+            OopsText = Content.Load<Texture2D>("Rig/Oops");
         }
 
         Vector2 GetVelo()
@@ -2405,7 +2405,7 @@ namespace AngerManagementTemplate
 
             if (introCount > 0 && introCount < 80)
             {
-                spriteBatch.Draw(OppsText, Vector2.Zero, Color.White);
+                spriteBatch.Draw(OopsText, Vector2.Zero, Color.White);
             }
 
             DrawIntroMovieInstance();
