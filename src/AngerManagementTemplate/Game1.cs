@@ -201,7 +201,7 @@ namespace AngerManagementTemplate
 
         List<CNNString> CNNStrings = new List<CNNString>();
         int numActive = 0;
-        List<int> Last4Nums = new List<int>();
+        List<int> RecentHeadlines = new List<int>();
 
         Vector2 Current = new Vector2(0, 0);
 
@@ -1007,16 +1007,16 @@ namespace AngerManagementTemplate
                 // The history holds at most six recent headline indices. Once it has six entries,
                 // the oldest is dropped before a new one is added. The search loop below only ends
                 // if there are more headlines than history entries.
-                if(Last4Nums.Count > 5)
+                if(RecentHeadlines.Count > 5)
                 {
-                    Last4Nums.RemoveAt(0);
+                    RecentHeadlines.RemoveAt(0);
                 }
 
                 numActive++;
                 int val = RockRand.Next(CNNStrings.Count);
                 // Steps forward through the list, wrapping to 0, until it finds a headline that
                 // has not been shown recently.
-                while (Last4Nums.Contains(val)) 
+                while (RecentHeadlines.Contains(val)) 
                 {
                     if (val < CNNStrings.Count - 1)
                     {
@@ -1028,7 +1028,7 @@ namespace AngerManagementTemplate
                     }
                 }
                 CNNStrings[val].Reset();
-                Last4Nums.Add(val);
+                RecentHeadlines.Add(val);
             }
             
             for (int i = 0; i < CNNStrings.Count; i++)
