@@ -524,7 +524,7 @@ namespace AngerManagementTemplate
                 }
             }
 
-            VariableColor = new Color((float)R, (float)G, (float)B);
+            VariableColor = new Color(R, G, B);
 
             float inverseR = 1 - R, inverseG = 1 - G, inverseB = 1 - B;
             InverseVariableColor = new Color(inverseR, inverseG, inverseB);
@@ -960,7 +960,7 @@ namespace AngerManagementTemplate
         {
             // The cleanup cost rises by one every unpaused tick, so it measures time survived.
             score++;
-            drawScore = (float)score;
+            drawScore = score;
         }
 
         void UpdateCheatCode()
@@ -1760,7 +1760,7 @@ namespace AngerManagementTemplate
                         {
                             BuySound.Play(PurchaseVolume, 0, 0);
                             // Selling refunds half of the turret's Cost, truncated to an integer.
-                            Money += (int)Towers[TowerSelectedIndex].Cost / 2;
+                            Money += Towers[TowerSelectedIndex].Cost / 2;
                             UpdateCostColors();
                             Towers.RemoveAt(TowerSelectedIndex);
                             TowerSelected = false;

@@ -48,19 +48,19 @@ namespace ParticleEffects
             fOpacity = 1;
             fScale = 0.05f;
             // rnd.Next(0, 10) yields 0 to 9, so the growth per update is 0 to 0.03.
-            fScaleDelta = (float)(rnd.Next(0, 10)) / 300f;
+            fScaleDelta = rnd.Next(0, 10) / 300f;
             // Start angle is a whole degree from 0 to 359, converted to radians.
             fRotation = (float)(rnd.Next(0, 360) * Math.PI / 180f);
             // Spin per update lies between -0.01 and 0.0099 radians.
-            fRotationDelta = (float)((float)(rnd.Next(0, 200) - 100f) / 10000);
+            fRotationDelta = (rnd.Next(0, 200) - 100f) / 10000;
             dTimeBegin = gameTime.TotalGameTime.TotalMilliseconds;
             // Lifetime is 500 to 899 ms; the upper bound of Next is exclusive.
             dTimeToLive = rnd.Next(500, 900);
             v2Heading = new Vector2();
             // Sideways drift of -0.15 to 0.149 per update.
-            v2Heading.X = (float)((rnd.Next(0, 300) - 150f) / 1000f);
+            v2Heading.X = (rnd.Next(0, 300) - 150f) / 1000f;
             // Negative Y moves the particle up the screen, at 0.75 to 1.199 per update.
-            v2Heading.Y = (float)(rnd.Next(750, 1200) / -1000f);
+            v2Heading.Y = rnd.Next(750, 1200) / -1000f;
             bActive = true;
         }
  
