@@ -707,18 +707,17 @@ namespace AngerManagementTemplate
             HowToPlay = Content.Load<Texture2D>("Game/HowToPlay");
 
             float currentIndex = 0;
-            float scaleValue = 1.5f;
 
             Vector2 spacing = new Vector2(0, 60);
             Vector2 StartPos = new Vector2(300, 325);
 
-            PauseMenuOptions.Add(new MenuOption("New Game", StartPos + currentIndex * spacing * 1f));
+            PauseMenuOptions.Add(new MenuOption("New Game", StartPos + currentIndex * spacing));
             currentIndex++;
 
-            PauseMenuOptions.Add(new MenuOption("Credits", StartPos + currentIndex * spacing * 1f));
+            PauseMenuOptions.Add(new MenuOption("Credits", StartPos + currentIndex * spacing));
             currentIndex++;
 
-            PauseMenuOptions.Add(new MenuOption("Exit", StartPos + currentIndex * spacing * 1f));
+            PauseMenuOptions.Add(new MenuOption("Exit", StartPos + currentIndex * spacing));
             currentIndex++;
         }
 
@@ -1801,7 +1800,6 @@ namespace AngerManagementTemplate
                 {
                     spriteBatch.DrawString(GameFont, "    $" + Towers[TowerSelectedIndex].UpgradeCost.ToString(), UpgradeMenuOffset + new Vector2(15, -2), TextColor, 0f, Vector2.Zero, 1.5f, SpriteEffects.None, 0f);
                     spriteBatch.DrawString(GameFont, "    $" + (Towers[TowerSelectedIndex].Cost / 2).ToString() + " SELL", UpgradeMenuOffset + new Vector2(12, 183), new Color(Color.Red, UpgradeMenuAlpha), 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-                    i = 0;
                     spriteBatch.DrawString(GameFont, "Lv:" + (Towers[TowerSelectedIndex].UpgradeLevel + 1).ToString() + "  UPGRADE", UpgradeNextStartPos + UpgradeTextOffset * i, TextColor, 0f, Vector2.Zero, BuyScale, SpriteEffects.None, 0f);
                     i++;
                     spriteBatch.DrawString(GameFont, "Damage: " + Towers[TowerSelectedIndex].DamageString, UpgradeNextStartPos + UpgradeTextOffset * i, TextColor, 0f, Vector2.Zero, BuyScale, SpriteEffects.None, 0f);
@@ -2118,13 +2116,6 @@ namespace AngerManagementTemplate
             LoadBuyScreen();
 
             MenuClick = Content.Load<SoundEffect>("Menu/Click");
-            float currentIndex = 0;
-            float scaleValue = 1;
-
-            Vector2 spacing = new Vector2(0, 60);
-            Vector2 StartPos = new Vector2(200, 400);
-            
-
         }
 
         void Quit()
