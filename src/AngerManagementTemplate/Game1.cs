@@ -1449,7 +1449,7 @@ namespace AngerManagementTemplate
                 // At 0.005 rad per tick the needle sweeps π radians in about 628 ticks. After that
                 // sweep the doors reopen.
                 GageRotation += .005f;
-                if (GageRotation > Math.PI / 2)
+                if (GageRotation > MathHelper.PiOver2)
                 {
                     ResetOceanFloorDoors();
                 }
