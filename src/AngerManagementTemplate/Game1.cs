@@ -812,22 +812,22 @@ namespace AngerManagementTemplate
 
             for (int i = 0; i < PauseMenuOptions.Count; i++)
             {
-                Color SelectedColor;
+                Color OptionColor;
                 float StringScale;
 
                 if (i == MainMenuSelectedIndex)
                 {
-                    SelectedColor = MainMenuSelectedColor;
+                    OptionColor = MainMenuSelectedColor;
                     StringScale = 1.7f;
                 }
                 else
                 {
-                    SelectedColor = MainMenuColor;
+                    OptionColor = MainMenuColor;
                     StringScale = 1.2f;
                 }
 
                 spriteBatch.DrawString(GameFont, PauseMenuOptions[i].Text, PauseMenuOptions[i].Position + Vector2.One, Color.Black, 0, Vector2.Zero, StringScale, SpriteEffects.None, 0f);
-                spriteBatch.DrawString(GameFont, PauseMenuOptions[i].Text, PauseMenuOptions[i].Position, SelectedColor, 0, Vector2.Zero, StringScale, SpriteEffects.None, 0f);
+                spriteBatch.DrawString(GameFont, PauseMenuOptions[i].Text, PauseMenuOptions[i].Position, OptionColor, 0, Vector2.Zero, StringScale, SpriteEffects.None, 0f);
             }
 
             if (ExitMode)
